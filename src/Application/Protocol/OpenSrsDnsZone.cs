@@ -70,6 +70,9 @@ internal sealed class OpenSrsDnsZone
     /// <summary>Whether a type is one the registrar port carries.</summary>
     public static bool IsSupported(RegistrarDnsRecordType type) => Enumerable.Contains(SupportedTypes, type);
 
+    /// <summary>Whether the protocol can carry a record: whether it has an item for it.</summary>
+    public static bool IsWritable(RegistrarDnsRecord record) => ToItem(record) is not null;
+
     /// <summary>
     ///     Whether two records of a zone say the same thing: type, host and value match, and — for the kinds
     ///     that have one — the priority too. The time to live does not tell two records apart.

@@ -1,4 +1,5 @@
 using Renrelia.Hostpanel.Plugins.OpenSrs.Application.Protocol;
+using Renrelia.Hostpanel.Plugins.OpenSrs.Domain;
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Xml;
