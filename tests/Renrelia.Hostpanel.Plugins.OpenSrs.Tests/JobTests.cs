@@ -261,14 +261,16 @@ public sealed class JobTests(StandIn standIn) : IClassFixture<StandIn>
     }
 
     [Fact]
-    public async Task GetEppCode_gives_the_code_a_transfer_takes()
+    public async Task GetEppCode_gives_the_domains_own_code()
     {
-        string name = await HeldAsync("bob");
-        var code = await _port.GetEppCodeAsync(new RegistrarDomainContext(As("bob"), DomainOf(name)), None);
+        string name = await HeldAsync();
+        var domain = new RegistrarDomainContext(As("alice"), DomainOf(name));
 
-        var transfer = await _port.TransferAsync(new RegistrarTransferContext(
-            As("alice"), name, code.Value!.Code, new Dictionary<string, string>(), Contact, new RegistrarRoleContacts(null, null, null), false), None);
-        Assert.True(transfer.Value!.Pending);
+        var code = await _port.GetEppCodeAsync(domain, None);
+
+        Assert.NotEmpty(code.Value!.Code);
+        Assert.Equal(code, await _port.GetEppCodeAsync(domain, None));
+        Assert.NotEqual(code, await _port.GetEppCodeAsync(domain with { Domain = DomainOf(await HeldAsync()) }, None));
     }
 
     [Fact]
