@@ -44,9 +44,6 @@ public sealed class PluginHttp
     public async Task<byte[]> ReadBoundedAsync(
         HttpResponseMessage response, int maxBytes, TimeSpan timeout, CancellationToken ct)
     {
-        if (response.Content.Headers.ContentLength > maxBytes)
-            throw new PluginHttpException(PluginHttpFault.MalformedResponse, "The answer is too large.");
-
         using var limit = CancellationTokenSource.CreateLinkedTokenSource(ct);
         limit.CancelAfter(timeout);
         try
