@@ -124,8 +124,9 @@ internal sealed class OpenSrsDnsRecords
     }
 
     /// <summary>
-    /// The zone with <paramref name="current"/> swapped for <paramref name="updated"/>, or null if
-    /// <paramref name="current"/> is not there or <paramref name="updated"/> already is.
+    /// The zone with <paramref name="current"/> swapped for <paramref name="updated"/>, or without
+    /// <paramref name="current"/> where <paramref name="updated"/> already is there; null if
+    /// <paramref name="current"/> is not there or is the updated record itself.
     /// </summary>
     private static List<RegistrarDnsRecord>? ReplaceRecord(
         IReadOnlyList<RegistrarDnsRecord> records,
@@ -134,10 +135,15 @@ internal sealed class OpenSrsDnsRecords
     {
         // Both cases return null; the caller tells them apart by whether the updated record is
         // present.
-        if (records.Any(existing => OpenSrsDnsZone.Matches(existing, updated))
+        if (OpenSrsDnsZone.Matches(current, updated)
             || !records.Any(existing => OpenSrsDnsZone.Matches(existing, current)))
         {
             return null;
+        }
+
+        if (records.Any(existing => OpenSrsDnsZone.Matches(existing, updated)))
+        {
+            return [.. records.Where(existing => !OpenSrsDnsZone.Matches(existing, current))];
         }
 
         return [.. records.Select(existing =>

@@ -332,11 +332,14 @@ internal sealed class OpenSrsOrders
 
         // A status check looks in this order: held names, then pending "new" or "transfer" orders,
         // then the transfer state. Only when all three find nothing is the name reported as not
-        // found.
+        // found; a supplier that could not answer the transfer check leaves it undecided.
         if (await HasPendingOrderAsync(connection, name, IncomingOrders, ct))
             return ValueResult<RegistrarOrder, RegistrarRefusalReason>.Done(PendingOrder(name));
 
         var transfer = await CheckTransferAsync(connection, name, ct);
+        if (transfer.SupplierUnavailable)
+            throw OpenSrsApiException.Undecided(OpenSrsAction.CheckTransfer, transfer.ResponseCode);
+
         return transfer.IsPending
             ? ValueResult<RegistrarOrder, RegistrarRefusalReason>.Done(PendingOrder(name))
             : ValueResult<RegistrarOrder, RegistrarRefusalReason>.NotFound();
@@ -358,6 +361,9 @@ internal sealed class OpenSrsOrders
             return OperationResult<RegistrarRefusalReason>.NotFound();
 
         var transfer = await CheckTransferAsync(connection, name, ct);
+        if (transfer.SupplierUnavailable)
+            throw OpenSrsApiException.Undecided(OpenSrsAction.CheckTransfer, transfer.ResponseCode);
+
         // Only PendingOwner leads to a cancel call. An already-cancelled transfer completes with
         // no call, so repeating the request is harmless.
         switch (transfer.Status)

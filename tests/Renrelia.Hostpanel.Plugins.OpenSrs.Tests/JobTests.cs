@@ -1,6 +1,7 @@
 using Hostpanel.Sdk.Plugins.Enums;
 using Hostpanel.Sdk.Plugins.Registrar;
 using Hostpanel.Sdk.Plugins.Results;
+using Renrelia.Hostpanel.Plugins.OpenSrs.Application.Protocol;
 using static Renrelia.Hostpanel.Plugins.OpenSrs.Tests.StandIn;
 
 namespace Renrelia.Hostpanel.Plugins.OpenSrs.Tests;
@@ -115,8 +116,12 @@ public sealed class JobTests(StandIn standIn) : IClassFixture<StandIn>
         Assert.Equal(new RegistrarOrder(name, active.Value!.ExpiresAt, false), active.Value);
         Assert.NotNull(active.Value.ExpiresAt);
 
-        var unknown = await _port.CheckDomainActiveAsync(new RegistrarDomainContext(As("alice"), DomainOf(NewName())), None);
-        Assert.Equal(ResultStatus.NotFound, unknown.Status);
+        var unknown = new RegistrarDomainContext(As("alice"), DomainOf(NewName()));
+        Assert.Equal(ResultStatus.NotFound, (await _port.CheckDomainActiveAsync(unknown, None)).Status);
+
+        // A transfer check the supplier could not serve leaves an unknown name undecided, not not found.
+        var unserved = new UnservedTransferCheck(standIn.Address).Orders;
+        await Assert.ThrowsAsync<OpenSrsApiException>(() => unserved.CheckDomainActiveAsync(unknown, None));
     }
 
     [Fact]
@@ -131,6 +136,7 @@ public sealed class JobTests(StandIn standIn) : IClassFixture<StandIn>
         Assert.Equal(ResultStatus.Done, (await _port.CancelTransferAsync(domain, None)).Status);
         Assert.Equal(ResultStatus.AlreadyDone, (await _port.CancelTransferAsync(domain, None)).Status);
         Assert.Equal(ResultStatus.NotFound, (await _port.CheckDomainActiveAsync(domain, None)).Status);
+        await Assert.ThrowsAsync<OpenSrsApiException>(() => new UnservedTransferCheck(standIn.Address).Orders.CancelTransferAsync(domain, None));
     }
 
     [Fact]

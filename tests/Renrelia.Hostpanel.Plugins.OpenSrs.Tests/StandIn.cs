@@ -17,6 +17,8 @@ public sealed class StandIn : IAsyncLifetime
 
     public WebApplication App { get; private set; } = null!;
 
+    public Uri Address { get; private set; } = null!;
+
     public IRegistrarPort Port { get; private set; } = null!;
 
     /// <summary>Settings beside the resellers alice, bob and dave; the page size is 2.</summary>
@@ -28,8 +30,8 @@ public sealed class StandIn : IAsyncLifetime
     public async Task InitializeAsync()
     {
         string[] args = ["--Port=0", "--PageSize=2", "--Resellers:alice=alice-key", "--Resellers:bob=bob-key", "--Resellers:dave=dave-key", .. Settings];
-        (App, Uri address) = await OpenSrsStandIn.StartAsync(args);
-        Port = new OpenSrsRegistrarProvider(new OpenSrsStandInTransport(address), NullLogger.Instance);
+        (App, Address) = await OpenSrsStandIn.StartAsync(args);
+        Port = new OpenSrsRegistrarProvider(new OpenSrsStandInTransport(Address), NullLogger.Instance);
     }
 
     public async Task DisposeAsync() => await App.DisposeAsync();
