@@ -56,13 +56,13 @@ internal sealed class OpenSrsDomainSettings
             // Both flags must come back from the lookup even when only enabling, or the change
             // stops as incomplete.
             var autoRenew = held.Info.AutoRenew ?? throw OpenSrsApiException.Incomplete(OpenSrsAction.Get);
-            var keep = held.Info.LetExpire ?? throw OpenSrsApiException.Incomplete(OpenSrsAction.Get);
+            var letExpire = held.Info.LetExpire ?? throw OpenSrsApiException.Incomplete(OpenSrsAction.Get);
             if (autoRenew == context.Enabled)
                 return OperationResult<RegistrarRefusalReason>.AlreadyDone();
 
             // The let-expire flag is passed on only when turning autorenew off; enabling always
             // sends it as false.
-            var command = OpenSrsCommands.SetExpireAction(held.Name, context.Enabled, !context.Enabled && keep);
+            var command = OpenSrsCommands.SetExpireAction(held.Name, context.Enabled, !context.Enabled && letExpire);
             var reply = await _api.SendAsync(held.Connection, command, ct);
             if (reply.IsOk) return OperationResult<RegistrarRefusalReason>.Done();
 

@@ -261,17 +261,17 @@ internal sealed class OpenSrsOrders
 
         // Both the expiry and the auto-renew flag must be reported by the directory. If either is
         // missing, the call throws rather than renewing with a guessed value.
-        var held_expires = held.ExpiresAt ?? throw OpenSrsApiException.Incomplete(OpenSrsAction.Get);
+        var heldExpires = held.ExpiresAt ?? throw OpenSrsApiException.Incomplete(OpenSrsAction.Get);
         var desiredAutoRenew = held.AutoRenew ?? throw OpenSrsApiException.Incomplete(OpenSrsAction.Get);
 
         // A term the supplier already records is a completed charge, settled with no renew call at all.
-        if (context.CurrentExpiresAt is { } charged && held_expires >= charged.AddYears(context.Years))
+        if (context.CurrentExpiresAt is { } charged && heldExpires >= charged.AddYears(context.Years))
             return ValueResult<RegistrarOrder, RegistrarRefusalReason>.AlreadyDone(ActiveOrder(name, held));
 
         // The year is taken in UTC, so an expiry just after midnight on New Year's Day at a
         // positive offset is still in the previous year, and that earlier year is sent. The
         // caller's expiry takes precedence, and the held expiry is used only when none is given.
-        var currentYear = (context.CurrentExpiresAt ?? held_expires).ToUniversalTime().Year;
+        var currentYear = (context.CurrentExpiresAt ?? heldExpires).ToUniversalTime().Year;
         var command = OpenSrsCommands.Renew(name, context.Years, desiredAutoRenew, currentYear);
         var reply = await _api.SendAsync(connection, command, ct);
         // The new expiry is read from the reply's registration expiration date attribute, not

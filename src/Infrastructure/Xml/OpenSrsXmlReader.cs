@@ -26,16 +26,16 @@ internal static class OpenSrsXmlReader
 
         XDocument document = Load(body);
 
-        // A root other than OPS_envelope, or a missing body or data_block, leaves envelope null
+        // A root other than OPS_envelope, or a missing body or data_block, leaves dataBlock null
         // and is reported as malformed below.
-        XElement envelope = document.Root is { Name.LocalName: "OPS_envelope" } root
-            ? root.Element("body")?.Element("data_block")!
-            : null!;
+        XElement? dataBlock = document.Root is { Name.LocalName: "OPS_envelope" } root
+            ? root.Element("body")?.Element("data_block")
+            : null;
 
         // A data_block with no child container, or one whose container is not a dt_assoc, is
         // malformed.
-        if (envelope is null ||
-            envelope.Elements().SingleOrDefault() is not { } container ||
+        if (dataBlock is null ||
+            dataBlock.Elements().SingleOrDefault() is not { } container ||
             ReadContainer(container, 0) is not OpenSrsAssoc assoc)
             throw OpenSrsApiException.Malformed();
 
