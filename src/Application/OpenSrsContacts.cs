@@ -90,7 +90,7 @@ internal sealed class OpenSrsContacts(IOpenSrsApi api, OpenSrsDomainGate gate)
     private static OperationResult<RegistrarRefusalReason> Refusal(RegistrarRefusalReason? reason, int responseCode)
     {
         // Throwing leaves the outcome open instead of reporting a refusal that may be false.
-        RegistrarRefusalReason resolved = reason ?? throw OpenSrsApiException.Undecided(OpenSrsAction.Modify, responseCode);
-        return OperationResult<RegistrarRefusalReason>.Refused(resolved);
+        return OperationResult<RegistrarRefusalReason>.Refused(
+            reason ?? throw OpenSrsApiException.Undecided(OpenSrsAction.Modify, responseCode));
     }
 }

@@ -100,7 +100,7 @@ internal sealed class OpenSrsDomainSettings
         CancellationToken ct) =>
         _gate.ChangeAsync(context.Connection, context.Domain, async held =>
         {
-            var result = await ApplyLockAsync(held, context.Enabled, ct) switch
+            return await ApplyLockAsync(held, context.Enabled, ct) switch
             {
                 OpenSrsLockChange.Changed => OperationResult<RegistrarRefusalReason>.Done(),
                 OpenSrsLockChange.Unchanged => OperationResult<RegistrarRefusalReason>.AlreadyDone(),
@@ -109,8 +109,6 @@ internal sealed class OpenSrsDomainSettings
                     RegistrarRefusalReason.RegistryLockEnabled),
                 _ => throw new InvalidOperationException("Not a lock change of the plugin."),
             };
-
-            return result;
         }, ct);
 
     /// <summary>
@@ -123,7 +121,7 @@ internal sealed class OpenSrsDomainSettings
         {
             // A domain whose TLD has no lock counts as already open for transfer, and a lock that
             // cannot be lifted is reported as a pending transfer.
-            var result = await ApplyLockAsync(held, false, ct) switch
+            return await ApplyLockAsync(held, false, ct) switch
             {
                 OpenSrsLockChange.Changed => OperationResult<RegistrarRefusalReason>.Done(),
                 OpenSrsLockChange.Unchanged or OpenSrsLockChange.Unsupported =>
@@ -132,8 +130,6 @@ internal sealed class OpenSrsDomainSettings
                     RegistrarRefusalReason.PendingTransferInProgress),
                 _ => throw new InvalidOperationException("Not a lock change of the plugin."),
             };
-
-            return result;
         }, ct);
 
     public Task<ValueResult<RegistrarEppCode, RegistrarRefusalReason>> GetEppCodeAsync(

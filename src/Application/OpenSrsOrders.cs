@@ -115,8 +115,7 @@ internal sealed class OpenSrsOrders
 
         // The lookup runs only for a name the account does not hold. A held name has already been
         // completed above.
-        var check = OpenSrsCommands.Lookup(name);
-        var availability = await _api.SendAsync(connection, check, ct);
+        var availability = await _api.SendAsync(connection, OpenSrsCommands.Lookup(name), ct);
         var outcome = OpenSrsReplyReader.Lookup(availability);
 
         switch (outcome)

@@ -126,7 +126,7 @@ internal static class OpenSrsCommands
     {
         // Unlike registration, assign_ns is a plain list of names without sortorder. An empty
         // input sends an empty list.
-        var list = new OpenSrsList(nameservers.Select(name => (OpenSrsValue)new OpenSrsScalar(name)).ToList());
+        var list = new OpenSrsList(nameservers.Select(name => new OpenSrsScalar(name)).ToList());
 
         OpenSrsAssoc attributes = OnDomain(domain)
             .With("op_type", "assign")
@@ -178,7 +178,7 @@ internal static class OpenSrsCommands
         // maximum.
         var services = new OpenSrsList([new OpenSrsScalar("suggestion")]);
         // Each TLD gets a leading dot, so callers pass bare TLDs: "com" becomes ".com".
-        var tldItems = new OpenSrsList(tlds.Select(tld => (OpenSrsValue)new OpenSrsScalar("." + tld)).ToList());
+        var tldItems = new OpenSrsList(tlds.Select(tld => new OpenSrsScalar("." + tld)).ToList());
         OpenSrsAssoc suggestion = OpenSrsAssoc.Empty.With("maximum", Number(maximum));
 
         OpenSrsAssoc attributes = OpenSrsAssoc.Empty

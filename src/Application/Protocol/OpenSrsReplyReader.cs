@@ -113,7 +113,7 @@ internal static class OpenSrsReplyReader
             {
                 "enabled" or "enabling" => true,
                 "disabled" or "disabling" => false,
-                _ => default(bool?),
+                _ => null,
             }
             : null;
     }
@@ -165,7 +165,7 @@ internal static class OpenSrsReplyReader
             }
         }
 
-        return !unreadable ? false : default(bool?);
+        return unreadable ? null : false;
     }
 
     /// <summary>
