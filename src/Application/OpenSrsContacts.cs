@@ -77,7 +77,7 @@ internal sealed class OpenSrsContacts(IOpenSrsApi api, OpenSrsDomainGate gate)
         if (stated is null || !int.TryParse(stated.Text("response_code"), NumberStyles.None, CultureInfo.InvariantCulture, out int code))
             throw OpenSrsApiException.Incomplete(OpenSrsAction.Modify);
         // Only 200 counts as done. Any other per-name code is a refusal.
-        return code == 200
+        return code == (int)OpenSrsResponseCode.Success
             ? OperationResult<RegistrarRefusalReason>.Done()
             : Refusal(OpenSrsRefusals.For(OpenSrsRefusalScope.Contact, code), code);
     }

@@ -59,7 +59,7 @@ internal sealed class OpenSrsDomainList
         // For a day D, the window runs from D minus 400 days to D plus ten years plus one day.
         // AddYears on 29 February lands on 28 February.
         var command = OpenSrsCommands.ExpiringDomains(
-            today.AddDays(-LookBackDays), today.AddYears(10).AddDays(1), page);
+            today.AddDays(-LookBackDays), today.AddYears(OpenSrsLimits.MaxYears).AddDays(1), page);
 
         // This is the plain send, not the success-checking one. A reply the reader cannot
         // interpret throws Undecided, carrying the response code.

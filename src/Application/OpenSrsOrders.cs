@@ -89,7 +89,7 @@ internal sealed class OpenSrsOrders
                 RegistrarRefusalReason.Taken);
 
         // Terms of 1 to 10 years inclusive are accepted, so 0 and 11 are refused.
-        if (context.Years is < 1 or > 10)
+        if (context.Years is < OpenSrsLimits.MinYears or > OpenSrsLimits.MaxYears)
             return ValueResult<RegistrarOrder, RegistrarRefusalReason>.Refused(
                 RegistrarRefusalReason.PeriodOutOfBounds);
 
@@ -254,7 +254,7 @@ internal sealed class OpenSrsOrders
         if (name is null || held is null)
             return ValueResult<RegistrarOrder, RegistrarRefusalReason>.NotFound();
 
-        if (context.Years is < 1 or > 10)
+        if (context.Years is < OpenSrsLimits.MinYears or > OpenSrsLimits.MaxYears)
             return ValueResult<RegistrarOrder, RegistrarRefusalReason>.Refused(
                 RegistrarRefusalReason.PeriodOutOfBounds);
 

@@ -240,7 +240,7 @@ internal static class OpenSrsCommands
         {
             items.Add(OpenSrsAssoc.Empty
                 .With("name", nameservers[i])
-                .With("sortorder", Number(i + 1)));
+                .With("sortorder", Number(i + OpenSrsLimits.FirstSortOrder)));
         }
 
         return new OpenSrsList(items);

@@ -241,7 +241,7 @@ internal sealed class OpenSrsDnsZone
         RegistrarDnsRecordType type, string host, string? value, int? priority) =>
         value is null
             ? null
-            : new RegistrarDnsRecord(null, type, host.Length == 0 ? ApexHost : host, value, 0, priority);
+            : new RegistrarDnsRecord(null, type, host.Length == 0 ? ApexHost : host, value, UnknownTtl, priority);
 
     /// <summary>An entry's priority, or null when it has none that is a number.</summary>
     private static int? ReadPriority(OpenSrsAssoc entry) => ReadNumber(entry.Text("priority"));
