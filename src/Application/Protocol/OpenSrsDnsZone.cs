@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Hostpanel.Sdk.Plugins.Enums;
 using Hostpanel.Sdk.Plugins.Registrar;
@@ -29,7 +30,7 @@ internal sealed class OpenSrsDnsZone
     private const int ServiceValueParts = 3;
 
     /// <summary>The types the registrar port carries, in the order a zone is read and written.</summary>
-    private static readonly global::Hostpanel.Sdk.Plugins.Enums.RegistrarDnsRecordType[] SupportedTypes =
+    private static readonly RegistrarDnsRecordType[] SupportedTypes =
     [
         RegistrarDnsRecordType.A,
         RegistrarDnsRecordType.Aaaa,
@@ -39,7 +40,7 @@ internal sealed class OpenSrsDnsZone
         RegistrarDnsRecordType.Txt
     ];
 
-    private OpenSrsDnsZone(System.Collections.Generic.IReadOnlyList<RegistrarDnsRecord> records,
+    private OpenSrsDnsZone(IReadOnlyList<RegistrarDnsRecord> records,
         bool servedByOpenSrs)
     {
         Records = records;
@@ -47,7 +48,7 @@ internal sealed class OpenSrsDnsZone
     }
 
     /// <summary>The records of the port's supported kinds, grouped by type.</summary>
-    public System.Collections.Generic.IReadOnlyList<RegistrarDnsRecord> Records { get; }
+    public IReadOnlyList<RegistrarDnsRecord> Records { get; }
 
     /// <summary>Whether the registry serves the zone itself (nameservers_ok).</summary>
     public bool ServedByOpenSrs { get; }
@@ -68,7 +69,7 @@ internal sealed class OpenSrsDnsZone
     }
 
     /// <summary>Whether a type is one the registrar port carries.</summary>
-    public static bool IsSupported(RegistrarDnsRecordType type) => Enumerable.Contains(SupportedTypes, type);
+    public static bool IsSupported(RegistrarDnsRecordType type) => SupportedTypes.Contains(type);
 
     /// <summary>Whether the protocol can carry a record: whether it has an item for it.</summary>
     public static bool IsWritable(RegistrarDnsRecord record) => ToItem(record) is not null;
@@ -87,11 +88,11 @@ internal sealed class OpenSrsDnsZone
     ///     The records as a zone attribute, one list per supported type that has records. Null when a record
     ///     sits outside what the protocol carries.
     /// </summary>
-    public static OpenSrsAssoc? ToAttribute(System.Collections.Generic.IReadOnlyList<RegistrarDnsRecord> records)
+    public static OpenSrsAssoc? ToAttribute(IReadOnlyList<RegistrarDnsRecord> records)
     {
         // Every record is converted before any list is built. One record the protocol cannot carry
         // makes the result null, so a write never sends part of a zone.
-        var items = new System.Collections.Generic.List<(string Type, OpenSrsAssoc Item)>();
+        var items = new List<(string Type, OpenSrsAssoc Item)>();
         foreach (var record in records)
         {
             if (ToItem(record) is not { } item) return null;
@@ -100,11 +101,9 @@ internal sealed class OpenSrsDnsZone
 
         var zone = OpenSrsAssoc.Empty;
         // Lists follow the order of SupportedTypes, each name keyed once.
-        foreach (var type in Enumerable.Distinct(Enumerable.Select(SupportedTypes, TypeName)))
+        foreach (var type in SupportedTypes.Select(TypeName).Distinct())
         {
-            var ofType = Enumerable.ToList(Enumerable.Select(
-                Enumerable.Where(items, item => item.Type == type),
-                item => (OpenSrsValue)item.Item));
+            var ofType = items.Where(item => item.Type == type).Select(item => item.Item).ToList();
             // A type with no records is left out rather than written as an empty list. No records
             // at all gives the empty attribute.
             if (ofType.Count > 0) zone = zone.With(type, new OpenSrsList(ofType));
@@ -156,7 +155,7 @@ internal sealed class OpenSrsDnsZone
     ///     The records of each kind the zone carries, or null when the zone carries what the port cannot
     ///     say.
     /// </summary>
-    private static System.Collections.Generic.List<RegistrarDnsRecord>? ReadRecords(OpenSrsValue? value)
+    private static List<RegistrarDnsRecord>? ReadRecords(OpenSrsValue? value)
     {
         switch (value)
         {
@@ -167,7 +166,7 @@ internal sealed class OpenSrsDnsZone
                 return [];
             case OpenSrsAssoc zone:
             {
-                var into = new System.Collections.Generic.List<RegistrarDnsRecord>();
+                var into = new List<RegistrarDnsRecord>();
                 foreach (var type in SupportedTypes)
                 {
                     // A type the reply does not name has no records in the zone.
@@ -178,8 +177,8 @@ internal sealed class OpenSrsDnsZone
 
                 // A key outside the supported types rejects the zone instead of reading it without
                 // those records.
-                var known = Enumerable.Select(SupportedTypes, TypeName).ToHashSet(StringComparer.Ordinal);
-                return Enumerable.All(zone.Items, pair => known.Contains(pair.Key)) ? into : null;
+                var known = SupportedTypes.Select(TypeName).ToHashSet(StringComparer.Ordinal);
+                return zone.Items.All(pair => known.Contains(pair.Key)) ? into : null;
             }
         }
 
@@ -188,7 +187,7 @@ internal sealed class OpenSrsDnsZone
 
     /// <summary>The records one kind's items carry into <paramref name="into" />, or false at the first item that is not one.</summary>
     private static bool ReadOfType(
-        RegistrarDnsRecordType type, OpenSrsValue value, System.Collections.Generic.List<RegistrarDnsRecord> into)
+        RegistrarDnsRecordType type, OpenSrsValue value, List<RegistrarDnsRecord> into)
     {
         // A type's records must come as a list. Any other value rejects the zone.
         if (value is not OpenSrsList items) return false;
@@ -231,8 +230,8 @@ internal sealed class OpenSrsDnsZone
             ReadNumber(entry.Text("port")) is not { } port ||
             entry.Text("hostname") is not { Length: > 0 } target) return null;
         return Record(type: RegistrarDnsRecordType.Srv, host,
-            value: string.Join(' ', weight.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                port.ToString(System.Globalization.CultureInfo.InvariantCulture), target),
+            value: string.Join(' ', weight.ToString(CultureInfo.InvariantCulture),
+                port.ToString(CultureInfo.InvariantCulture), target),
             priority: priority);
     }
 
@@ -248,7 +247,7 @@ internal sealed class OpenSrsDnsZone
 
     /// <summary>A plain number no larger than the protocol carries, or null when the text is none.</summary>
     private static int? ReadNumber(string? text) =>
-        int.TryParse(text, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture,
+        int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture,
             out var number) && number <= MaxNumber
             ? number
             : null;
@@ -304,5 +303,5 @@ internal sealed class OpenSrsDnsZone
 
     /// <summary>A plain number in the shape the protocol writes one.</summary>
     private static OpenSrsScalar Number(int number) =>
-        new(number.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        new(number.ToString(CultureInfo.InvariantCulture));
 }

@@ -8,10 +8,10 @@ internal sealed class OpenSrsDomainInfo
 {
     public OpenSrsDomainInfo(
         bool isSponsored,
-        System.DateTimeOffset? expiresAt,
+        DateTimeOffset? expiresAt,
         bool? autoRenew,
         bool? letExpire,
-        System.Collections.Generic.IReadOnlyList<string> nameservers,
+        IReadOnlyList<string> nameservers,
         OpenSrsAssoc? owner,
         OpenSrsAssoc? admin,
         OpenSrsAssoc? billing,
@@ -31,14 +31,14 @@ internal sealed class OpenSrsDomainInfo
     /// <summary>Whether the reseller sponsors the domain (sponsoring_rsp).</summary>
     public bool IsSponsored { get; }
 
-    public System.DateTimeOffset? ExpiresAt { get; }
+    public DateTimeOffset? ExpiresAt { get; }
 
     public bool? AutoRenew { get; }
 
     public bool? LetExpire { get; }
 
     /// <summary>The name servers, in their sort order.</summary>
-    public System.Collections.Generic.IReadOnlyList<string> Nameservers { get; }
+    public IReadOnlyList<string> Nameservers { get; }
 
     /// <summary>The contact set's owner entry, as the protocol carries it.</summary>
     public OpenSrsAssoc? Owner { get; }
@@ -74,11 +74,11 @@ internal sealed class OpenSrsDomainInfo
     public override string ToString() => nameof(OpenSrsDomainInfo);
 
     /// <summary>The hosts in the order the sort order names, a host lacking one after those that have one.</summary>
-    private static System.Collections.Generic.IReadOnlyList<string> NameserversOf(OpenSrsList? list)
+    private static IReadOnlyList<string> NameserversOf(OpenSrsList? list)
     {
         // A reply without a name server list has no name servers.
         if (list is null) return [];
-        var entries = new System.Collections.Generic.List<(int Order, int Position, string Name)>();
+        var entries = new List<(int Order, int Position, string Name)>();
         var position = 0;
         foreach (var item in list.Items)
         {
@@ -96,8 +96,7 @@ internal sealed class OpenSrsDomainInfo
         }
 
         // Position keeps the reply's order among hosts with the same sort order.
-        return Enumerable.ToList(Enumerable.Select(
-            Enumerable.ThenBy(Enumerable.OrderBy(entries, entry => entry.Order), entry => entry.Position),
-            entry => entry.Name));
+        return entries.OrderBy(entry => entry.Order).ThenBy(entry => entry.Position)
+            .Select(entry => entry.Name).ToList();
     }
 }
