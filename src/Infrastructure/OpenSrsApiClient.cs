@@ -71,13 +71,13 @@ internal sealed class OpenSrsApiClient : IOpenSrsApi
                 if (response.StatusCode != HttpStatusCode.OK)
                     throw OpenSrsApiException.HttpStatus((int)response.StatusCode);
 
-                byte[] resBody = await _http.ReadBoundedAsync(
+                byte[] replyBody = await _http.ReadBoundedAsync(
                     response, OpenSrsLimits.MaxReplyBytes, OpenSrsLimits.RequestTimeout, ct);
 
-                using var resBuffer = new MemoryStream(resBody);
+                using var replyBuffer = new MemoryStream(replyBody);
                 // Passing true lets a byte order mark in the reply override UTF-8 when the text is
                 // decoded.
-                using var reader = new StreamReader(resBuffer, System.Text.Encoding.UTF8, true);
+                using var reader = new StreamReader(replyBuffer, System.Text.Encoding.UTF8, true);
 
                 text = await reader.ReadToEndAsync(ct);
             }
